@@ -110,6 +110,10 @@ namespace LantaTix
 
         public void DisableListItems()
         {
+            // The 'unlock' setting opens every mission, so nothing is greyed out.
+            if (StoredData.GetUnlockState())
+                return;
+
             for (int i = 1; i <= 10; i++)
             {
                 // Item "i_(i+1)" is greyed out only when both best scores i and i-1 are zero. For

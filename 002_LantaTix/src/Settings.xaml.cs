@@ -37,8 +37,7 @@ namespace LantaTix
                 txt_DE.Text = screenInfo.LanguageDE;
                 slider_Sensitivity.Value = screenInfo.SensValue;
                 // Keeps only the first one or two characters of the slider value, so the label
-                // shows the integer part without decimals. With the 1..20 range, 7.83 gives "7"
-                // and 14.6 gives "14". Values below 1 would need a different rule.
+                // shows the integer part without decimals. With the 0..9 range, 7.83 gives "7".
                 string temp = double.Parse(slider_Sensitivity.Value.ToString()) < 10 ? slider_Sensitivity.Value.ToString()[0].ToString() : (slider_Sensitivity.Value.ToString()[0].ToString() + slider_Sensitivity.Value.ToString()[1].ToString());
                 txt_Sensitivity.Text = screenInfo.SensLabel + " ("+temp+")";
                 txt_Orientation.Text = screenInfo.OrientLabel;

@@ -370,7 +370,7 @@ namespace BridaNia
                 map.Car.LastOrientedRectangle[g] = map.Car.OrientedRectangle[g];
 
             //upravena vzorecek kvuli citlivosti uzivatelovy (0 je nejmensi citlivost) (9 je nejvetsi citlivost)
-            float deg = 12.0f - StoredData.GetSensitivity() + 1.0f;
+            float deg = 12.0f - (float)StoredData.GetSensitivity() + 1.0f;
             map.Car.MoveCar(accData / deg, map.Car.BrakeOn, elapsedSec);
 
             if (boostTime > TimeSpan.Zero)
@@ -379,7 +379,7 @@ namespace BridaNia
                 // force is applied for 1.5 s after a booster is collected.
                 float angle = map.Car.Rotation - (float)Math.PI / 2.0f;
 
-                Vector2 forceDirection = new Vector2((float)Math.Cos(angle), -(float)Math.Sin(angle));
+                Vector2 forceDirection = new Vector2(-(float)Math.Cos(angle), -(float)Math.Sin(angle));
                 map.Car.SimVehicle.AddForce(-forceDirection * 900.0f, -forceDirection * 64.0f);
 
                 boostTime -= TimeSpan.FromMilliseconds(e.ElapsedTime.TotalMilliseconds);

@@ -101,7 +101,7 @@ namespace SlXnaApp1_test
 
             // Only the first mission file with this number is read; an XmlReader on a missing file
             // throws, and nothing here catches it, so a bad mission number fails the whole load.
-            using (XmlReader reader = XmlReader.Create("Content\\Missions\\mission" + missionNumber.ToString()  + "_csv.tmx"))
+            using (XmlReader reader = XmlReader.Create("Content/Missions/mission" + missionNumber.ToString()  + "_csv.tmx"))
             {
                 while (reader.Read())
                 {
