@@ -66,13 +66,26 @@ namespace StandIn
         // One frame: the accelerometer reading, the started timers, then pending navigation.
         public static void Step(TimeSpan elapsed)
         {
+            Advance(elapsed);
+            if (SharingMode)
+                DrawTimers();
+            Phone.ProcessNavigation();
+        }
+
+        private static void Advance(TimeSpan elapsed)
+        {
             totalTime += elapsed;
             foreach (Accelerometer accelerometer in Accelerometer.Started.ToArray())
                 accelerometer.Report(Tilt);
             foreach (GameTimer timer in GameTimer.Started.ToArray())
                 if (GameTimer.Started.Contains(timer))
-                    timer.Frame(totalTime, elapsed, SharingMode);
-            Phone.ProcessNavigation();
+                    timer.Advance(totalTime, elapsed);
+        }
+
+        private static void DrawTimers()
+        {
+            foreach (GameTimer timer in GameTimer.Started.ToArray())
+                timer.RaiseDraw();
         }
 
         public static void Run(Application app)
@@ -96,7 +109,7 @@ namespace StandIn
                 Phone.Close();
         }
 
-        // The one Game: each tick feeds the mouse in as touch, runs one typed command and a Step.
+        // The one Game: each update feeds the mouse in as touch, runs one typed command and a Step.
         private class Host : Game
         {
             internal static readonly ConcurrentQueue<string> Commands = new ConcurrentQueue<string>();
@@ -121,8 +134,12 @@ namespace StandIn
                 }
                 else if (Commands.TryDequeue(out string line))
                     Execute(line);
+                // Step split in two, so a slow frame catches up with updates and draws once.
                 if (!Phone.IsClosed)
-                    Step(gameTime.ElapsedGameTime);
+                {
+                    Advance(gameTime.ElapsedGameTime);
+                    Phone.ProcessNavigation();
+                }
                 if (Phone.IsClosed)
                     Exit();
             }
@@ -130,7 +147,9 @@ namespace StandIn
             protected override void Draw(GameTime gameTime)
             {
                 // While sharing mode is off the Silverlight page is printed, not drawn.
-                if (!SharingMode)
+                if (SharingMode)
+                    DrawTimers();
+                else
                     GraphicsDevice.Clear(Color.Black);
             }
 

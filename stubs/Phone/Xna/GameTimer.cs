@@ -26,6 +26,9 @@ namespace Microsoft.Xna.Framework
         internal static readonly List<GameTimer> Started = new List<GameTimer>();
 
         private TimeSpan pending = TimeSpan.Zero;
+        private TimeSpan lastTotal = TimeSpan.Zero;
+        private TimeSpan lastElapsed = TimeSpan.Zero;
+        private bool advanced = false;
 
         public TimeSpan UpdateInterval { get; set; } = TimeSpan.FromTicks(333333);
 
@@ -36,7 +39,10 @@ namespace Microsoft.Xna.Framework
         public void Start()
         {
             if (!Started.Contains(this))
+            {
                 Started.Add(this);
+                advanced = false;
+            }
         }
 
         public void Stop()
@@ -44,10 +50,13 @@ namespace Microsoft.Xna.Framework
             Started.Remove(this);
         }
 
-        // One frame: FrameAction, an Update per whole UpdateInterval of the time gathered so far
-        // (or one with the frame's time when none fits), then Draw when draw is set.
-        internal void Frame(TimeSpan total, TimeSpan elapsed, bool draw)
+        // A frame's update: FrameAction, then an Update per whole UpdateInterval of the time
+        // gathered so far (or one with the frame's time when none fits).
+        internal void Advance(TimeSpan total, TimeSpan elapsed)
         {
+            advanced = true;
+            lastTotal = total;
+            lastElapsed = elapsed;
             FrameAction?.Invoke(this, EventArgs.Empty);
             pending += elapsed;
             if (pending < UpdateInterval)
@@ -60,8 +69,13 @@ namespace Microsoft.Xna.Framework
                 pending -= UpdateInterval;
                 Update?.Invoke(this, new GameTimerEventArgs(total, UpdateInterval));
             }
-            if (draw && Started.Contains(this))
-                Draw?.Invoke(this, new GameTimerEventArgs(total, elapsed));
+        }
+
+        // A frame's draw, once the timer has had its first update.
+        internal void RaiseDraw()
+        {
+            if (advanced)
+                Draw?.Invoke(this, new GameTimerEventArgs(lastTotal, lastElapsed));
         }
     }
 }
