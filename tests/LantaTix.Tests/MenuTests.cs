@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Controls;
 using System.Windows.Media;
 using LantaTix.Data;
@@ -52,7 +53,7 @@ namespace LantaTix.Tests
         static List<SoundEffect> Playing()
         {
             Type pool = typeof(SoundEffect).Assembly.GetType("Microsoft.Xna.Framework.Audio.SoundEffectInstancePool");
-            var playing = (List<SoundEffectInstance>)pool.GetField("_playingInstances", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            var playing = (List<SoundEffectInstance>)pool.GetField("_playingInstances", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             return playing.Select(i => Field<SoundEffect>(i, "_effect")).ToList();
         }
 
