@@ -5,15 +5,15 @@ namespace BridaNia.Sprites.RigidBodySimulation
 {
     /// <summary>
     /// Top-down rigid body of the player car on four wheels with a simple tyre model.
-    /// Position is in map pixels; the body works in units of 4 px (a 32 px tile is 8 units, the
-    /// 3 x 8 unit box is 12 x 32 px). Speed is the signed speed along the heading in km/h, where
-    /// 1 unit/s is 4 km/h (213 km/h is about 213 px/s, under the 4 px a frame that the wall
-    /// response in GameScreen corrects at speed).
+    /// Position is in map pixels; the body works in units of 3 px (a 32 px tile is about 11 units,
+    /// the 3 x 8 unit box is 9 x 24 px). Speed is the signed speed along the heading in km/h, where
+    /// 1 unit/s is 4 km/h, so even a boosted 270 km/h (about 200 px/s) stays under the 4 px a frame
+    /// that GameScreen's wall response corrects at speed.
     /// Rotation is the sprite rotation negated: the car heads to (-sin, -cos) of it, y down.
     /// </summary>
     public class Vehicle
     {
-        const float PIXELS_PER_UNIT = 4f;
+        const float PIXELS_PER_UNIT = 3f;
         const float KMH_PER_UNIT = 4f;
         const float MAX_REVERSE = 0.35f; // part of MaxSpeed allowed backwards
         const float STEER_ANGLE = 1.1f; // front wheel angle (rad) per unit of steering

@@ -1,0 +1,177 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using BridaNia;
+using BridaNia.Sprites;
+using Microsoft.Xna.Framework;
+using SlXnaApp1_test;
+using StandIn;
+using Xunit;
+using static LantaTix.Tests.PhoneRun;
+
+namespace LantaTix.Tests
+{
+    // The rules the race rests on: the tilt's smoothing, collision geometry, map loading, walls.
+    public class GameRuleTests
+    {
+        static Sprite Square(float x, float y, float size)
+        {
+            Sprite s = new Sprite { Position = new Vector2(x, y), Size = new Vector2(size, size) };
+            s.SetDefaultOrientedRectangle();
+            return s;
+        }
+
+        // Corners clockwise on the screen, as SetDefaultOrientedRectangle and the cars make them.
+        static Sprite Quad(params float[] xy)
+        {
+            Sprite s = new Sprite();
+            for (int i = 0; i < 4; i++)
+                s.OrientedRectangle[i] = new Vector2(xy[2 * i], xy[2 * i + 1]);
+            return s;
+        }
+
+        static Sprite Diamond(float x, float y, float r)
+        {
+            return Quad(x, y - r, x + r, y, x, y + r, x - r, y);
+        }
+
+        // GameScreen's test of a point against the wall segments of its collision tile.
+        static bool WallAt(Map map, Vector2 point)
+        {
+            GameScreen screen = new GameScreen(null);
+            typeof(GameScreen).GetField("map", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(screen, map);
+            object[] args = { point, new List<Point> { new Point((int)point.X / 32, (int)point.Y / 32) }, null, null };
+            return (bool)typeof(GameScreen).GetMethod("TestCollisionPoint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, args);
+        }
+
+        static void Near(Vector3 expected, Vector3 actual)
+        {
+            Assert.True(Vector3.Distance(expected, actual) < 1e-4f, actual.ToString());
+        }
+
+        [Fact]
+        public void AccelerometerAveragesTenReadingsAndIgnoresSmallChanges()
+        {
+            Start();
+            AccelerometerInput input = new AccelerometerInput();
+            input.StartReading();
+            Func<float, float, float, int, Vector3> read = (x, y, z, frames) =>
+            {
+                Device.Tilt = new Vector3(x, y, z);
+                for (int i = 0; i < frames; i++)
+                    Device.Step(Frame);
+                return input.Value;
+            };
+            Near(new Vector3(0.5f, -0.5f, -1), read(0.5f, -0.5f, -1, 1));
+            Near(new Vector3(0.48f, -0.48f, -0.99f), read(0.3f, -0.3f, -0.9f, 1));
+            Near(new Vector3(0.3f, -0.3f, -0.9f), read(0.3f, -0.3f, -0.9f, 9));
+            // Under 0.03 from the reading it replaces, X and Y keep the old one; Z always follows.
+            Near(new Vector3(0.3f, -0.3f, -0.92f), read(0.32f, -0.28f, -0.92f, 10));
+            Near(new Vector3(0.34f, -0.26f, -0.92f), read(0.34f, -0.26f, -0.92f, 10));
+        }
+
+        [Fact]
+        public void SpritesCollideOnlyWhenNoEdgeOfEitherSeparatesThem()
+        {
+            Sprite square = Square(0, 0, 10);
+            Assert.True(Sprite.IsColliding(square, Square(5, 5, 10)));
+            Assert.False(Sprite.IsColliding(square, Square(11, 0, 10)));
+            Assert.True(Sprite.IsColliding(square, Diamond(12, 12, 7)));
+            // Only the diamond's edge x + y = 21 separates it from the square's corner (10, 10).
+            Assert.False(Sprite.IsColliding(square, Diamond(14, 14, 7)));
+            Assert.False(Sprite.IsColliding(Diamond(14, 14, 7), square));
+        }
+
+        [Fact]
+        public void OperationsTellTheSideOfALineAndProjectOntoIt()
+        {
+            // Screen coordinates: along +X, the right side is +Y; points on the line are on neither.
+            Assert.True(Operations.IsPointOnRightSideYReversed(Vector2.Zero, Vector2.UnitX, new Vector2(0, 1)));
+            Assert.False(Operations.IsPointOnRightSideYReversed(Vector2.Zero, Vector2.UnitX, new Vector2(0, -1)));
+            Assert.False(Operations.IsPointOnRightSideYReversed(Vector2.Zero, Vector2.UnitX, new Vector2(5, 0)));
+            Near(new Vector3(2, 4, 0), new Vector3(Operations.GetPointOnLine(new Vector2(2, 1), new Vector2(2, 9), new Vector2(7, 4)), 0));
+            Near(new Vector3(5, 5, 0), new Vector3(Operations.GetPointOnLine(Vector2.Zero, new Vector2(10, 10), new Vector2(0, 10)), 0));
+        }
+
+        [Fact]
+        public void MostCollidingPointIsTheDeepestWithItsFootOnTheNearestEdge()
+        {
+            Sprite wall = Square(0, 0, 100);
+            // Inside points of the quad (corners and three per edge) lie 3 to 12 left of the edge x = 100.
+            Operations.CollisionPoint? point = Operations.FindTheMostCollidingPoint(Quad(92, 40, 112, 40, 112, 60, 88, 60), wall);
+            Assert.Equal(new Vector2(88, 60), point.Value.ColPoint);
+            Assert.Equal(new Vector2(100, 60), point.Value.PointOnLine);
+            Assert.Null(Operations.FindTheMostCollidingPoint(Square(101, 40, 20), wall));
+        }
+
+        [Fact]
+        public void MapLoadsLayersObjectsPathsAndCollisions()
+        {
+            App app = Start();
+            Map map = new Map();
+            map.LoadContent(11, "yeti", app.Content, Device.GraphicsDevice);
+            Assert.Equal(new[] { 14, 56, 32, 2, 14, 210, 2100, 120 },
+                new[] { map.Width, map.Height, map.TileWidth, map.BestTime, map.WorstTime, map.MinScore, map.MaxScore, map.Timeout });
+
+            // Layers are [column, row]: the walls are columns 3 and 10 and rows 0-1 and 54-55.
+            Assert.Equal(new[] { 14, 56 }, new[] { map.OverlayIDs.GetLength(0), map.OverlayIDs.GetLength(1) });
+            Assert.Equal(new[] { 3, 1, 5 }, new[] { map.BackgroundIDs[3, 30], map.BackgroundIDs[5, 30], map.BackgroundIDs[12, 30] });
+            Assert.Equal(new[] { 7, 8, 9, 10, 0 },
+                new[] { map.CollisionsIDs[3, 30], map.CollisionsIDs[10, 30], map.CollisionsIDs[5, 0], map.CollisionsIDs[5, 55], map.CollisionsIDs[5, 30] });
+
+            Assert.Equal(new Vector2(207, 1688), map.Car.Position);
+            Assert.Equal(0.93f, map.Car.DefaultSpeedCoef);
+            Assert.Equal(new[] { 1, 2, 1, 3, 3, 0, 4 }, new[] { map.AICars.Count, map.Pedestrians.Count, map.Boosters.Count,
+                map.Warnings.Count, map.Canals.Count, map.Flags.Count, map.TrackpointItems.Count });
+            Assert.Equal(new Vector2(128, 640), map.Finish.Position);
+            Assert.Equal(new Vector2(192, 64), map.Finish.Size);
+
+            // Path 0 is a loop of nodes 1-4; path 1 runs 1 -> 2, whose default next (3) does not exist.
+            AINode[] loop = Enumerable.Range(1, 4).Select(id => map.Paths[0][id]).ToArray();
+            Assert.Equal(new[] { 2, 3, 4, 1 }, loop.Select(n => n.NextNodeIDs.Single()));
+            Assert.Equal(new[] { 4, 1, 2, 3 }, loop.Select(n => n.PreviousID));
+            Assert.Equal(new[] { 2 }, map.Paths[1][1].NextNodeIDs);
+            Assert.Empty(map.Paths[1][2].NextNodeIDs);
+            Assert.Equal(new[] { -1, 1 }, new[] { map.Paths[1][1].PreviousID, map.Paths[1][2].PreviousID });
+            Assert.All(map.Paths.Skip(2), Assert.Empty);
+
+            // Each wall tile's segment runs along its road edge, the wall on its right.
+            Assert.Equal(64, map.CollisionTileSize);
+            Assert.True(WallAt(map, new Vector2(127, 960)) && WallAt(map, new Vector2(321, 960)));
+            Assert.True(WallAt(map, new Vector2(200, 63)) && WallAt(map, new Vector2(200, 1729)));
+            Assert.False(WallAt(map, new Vector2(200, 960)));
+        }
+
+        [Fact]
+        public void CarDrivenIntoAWallStaysOnTheMap()
+        {
+            // Steered hard right (landscape: the tilt's Y below zero) into the right wall, x 320 to 352.
+            Map map = RaceTests.MapOf(RaceTests.Race(1, 0, "orientation", true));
+            Device.Tilt = new Vector3(0, -0.6f, -0.8f);
+            float right = 0;
+            for (int i = 0; i < 100; i++)
+            {
+                Device.Step(TimeSpan.FromTicks(Frame.Ticks * 3));
+                right = Math.Max(right, map.Car.OrientedRectangle.Max(v => v.X));
+            }
+            Assert.InRange(right, 316, 330);
+            Assert.True(map.Car.Position.Y < 1300);
+
+            // Head-on into the top wall (y below 64) at full speed; a trackpoint off the map keeps the
+            // finish from ending the race.
+            map = RaceTests.MapOf(RaceTests.Race(1, 4));
+            map.TrackpointItems.Add(Square(-1000, -1000, 32));
+            float top = float.MaxValue, speed = 0;
+            for (int i = 0; i < 200; i++)
+            {
+                Device.Step(TimeSpan.FromTicks(Frame.Ticks * 3));
+                top = Math.Min(top, map.Car.OrientedRectangle.Min(v => v.Y));
+                if (top > 70)
+                    speed = map.Car.RealSpeed;
+            }
+            Assert.True(speed > 200);
+            Assert.InRange(top, 54, 70);
+        }
+    }
+}
