@@ -234,11 +234,6 @@ namespace System.Windows.Navigation
             return frame.Navigate(source);
         }
 
-        public void GoBack()
-        {
-            frame.GoBack();
-        }
-
         public JournalEntry RemoveBackEntry()
         {
             JournalEntry entry = frame.BackStack[0];
