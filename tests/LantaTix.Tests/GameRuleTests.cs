@@ -146,29 +146,34 @@ namespace LantaTix.Tests
         [Fact]
         public void CarDrivenIntoAWallStaysOnTheMap()
         {
-            // Steered hard right (landscape: the tilt's Y below zero) into the right wall, x 320 to 352.
-            Map map = RaceTests.MapOf(RaceTests.Race(1, 0, "orientation", true));
-            Device.Tilt = new Vector3(0, -0.6f, -0.8f);
-            float right = 0;
-            for (int i = 0; i < 100; i++)
+            // Steered hard right, then hard left (landscape: the tilt's Y) for 50 s: the car slides along
+            // the walls, x 96 to 352 with their tiles, and round the corners, and its centre stays inside
+            // them. A trackpoint off the map keeps the finish from ending the race.
+            foreach (float steer in new float[] { -0.6f, 0.6f })
             {
-                Device.Step(TimeSpan.FromTicks(Frame.Ticks * 3));
-                right = Math.Max(right, map.Car.OrientedRectangle.Max(v => v.X));
+                Map map = RaceTests.MapOf(RaceTests.Race(1, 0, "orientation", true));
+                map.TrackpointItems.Add(Square(-1000, -1000, 32));
+                Device.Tilt = new Vector3(0, steer, -1);
+                for (int i = 0; i < 50 * 12; i++)
+                {
+                    Device.Step(TimeSpan.FromTicks(Frame.Ticks * 5));
+                    Vector2 centre = (map.Car.OrientedRectangle[0] + map.Car.OrientedRectangle[2]) / 2f;
+                    Assert.InRange(centre.X, 96, 352);
+                    Assert.InRange(centre.Y, 32, map.Height * map.TileHeight - 32);
+                }
             }
-            Assert.InRange(right, 316, 330);
-            Assert.True(map.Car.Position.Y < 1300);
 
             // Head-on into the top wall (y below 64) at full speed; a trackpoint off the map keeps the
             // finish from ending the race.
-            map = RaceTests.MapOf(RaceTests.Race(1, 4));
-            map.TrackpointItems.Add(Square(-1000, -1000, 32));
+            Map headOn = RaceTests.MapOf(RaceTests.Race(1, 4));
+            headOn.TrackpointItems.Add(Square(-1000, -1000, 32));
             float top = float.MaxValue, speed = 0;
             for (int i = 0; i < 200; i++)
             {
                 Device.Step(TimeSpan.FromTicks(Frame.Ticks * 3));
-                top = Math.Min(top, map.Car.OrientedRectangle.Min(v => v.Y));
+                top = Math.Min(top, headOn.Car.OrientedRectangle.Min(v => v.Y));
                 if (top > 70)
-                    speed = map.Car.RealSpeed;
+                    speed = headOn.Car.RealSpeed;
             }
             Assert.True(speed > 200);
             Assert.InRange(top, 54, 70);

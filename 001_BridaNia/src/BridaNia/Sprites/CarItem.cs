@@ -219,7 +219,7 @@ namespace BridaNia.Sprites
 
                 float barr = 0.01f;
                 // Steering past a small dead zone adds light braking, at most 0.09, reached at
-                // |accValue| = 0.028. This call replaces the brake value set just above.
+                // |accValue| = 0.028. The stronger of this and the brake value set just above acts.
                 if (Math.Abs(accValue) >= barr)
                 {
                     float coef = Math.Min((Math.Abs(accValue) - barr) * 5, 0.09f);

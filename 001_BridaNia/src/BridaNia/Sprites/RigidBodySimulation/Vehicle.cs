@@ -77,7 +77,11 @@ namespace BridaNia.Sprites.RigidBodySimulation
             this.quadWheel = quadWheel;
         }
 
-        public void SetBrakes(float brakes) { this.brakes = brakes; }
+        /// <summary>
+        /// Every brake set since the last Update acts in the next one, the strongest of them;
+        /// so a wall's brake, set after an Update, acts together with the driver's.
+        /// </summary>
+        public void SetBrakes(float brakes) { this.brakes = Math.Max(this.brakes, brakes); }
 
         /// <summary>
         /// Force and offset from the centre in world pixels, applied during the next Update.
@@ -97,6 +101,7 @@ namespace BridaNia.Sprites.RigidBodySimulation
                 Step(seconds / steps);
             force = Vector2.Zero;
             torque = 0f;
+            brakes = 0f;
 
             // MaxSpeed caps the speed, so a falling MaxSpeed (after a boost) slows the car too.
             float speed = Speed;
