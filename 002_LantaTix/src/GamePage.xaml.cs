@@ -117,6 +117,7 @@ namespace LantaTix
             GraphicsDevice device = SharedGraphicsDeviceManager.Current.GraphicsDevice;
             // Set the sharing mode of the graphics device to turn off XNA rendering
             device.SetSharingMode(false);
+            spriteBatch.Dispose();
 
             gameScreen.HideScreen();
 

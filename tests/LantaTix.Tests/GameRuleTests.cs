@@ -5,6 +5,7 @@ using System.Reflection;
 using BridaNia;
 using BridaNia.Sprites;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using SlXnaApp1_test;
 using StandIn;
 using Xunit;
@@ -141,6 +142,57 @@ namespace LantaTix.Tests
             Assert.True(WallAt(map, new Vector2(127, 960)) && WallAt(map, new Vector2(321, 960)));
             Assert.True(WallAt(map, new Vector2(200, 63)) && WallAt(map, new Vector2(200, 1729)));
             Assert.False(WallAt(map, new Vector2(200, 960)));
+            // A stored normal is a direction: its Y flips sign as the points' Y flips against the tile.
+            Assert.Equal(new[] { Vector2.UnitX, -Vector2.UnitX, Vector2.UnitY, -Vector2.UnitY },
+                map.CollisionTiles.Take(4).Select(t => t.Segments.Single().NormalVector));
+        }
+
+        // A tile cut from the tileset (no HQ image in the content) keeps the tileset's transparency.
+        [Fact]
+        public void TileCutFromTilesetKeepsItsTransparency()
+        {
+            App app = Start();
+            Texture2D tileset = new Texture2D(Device.GraphicsDevice, 3, 1);
+            tileset.SetData(new[] { Color.Red, Color.Transparent, Color.Blue });
+            Texture2D tile = new Map().RenderTextureFromTileset(new Rectangle(1, 0, 2, 1), tileset, 1, app.Content, Device.GraphicsDevice);
+            Color[] pixels = new Color[2];
+            tile.GetData(pixels);
+            Assert.Equal(new[] { Color.Transparent, Color.Blue }, pixels);
+        }
+
+        static Dictionary<int, AINode> Path(params float[] xy)
+        {
+            Dictionary<int, AINode> path = new Dictionary<int, AINode>();
+            for (int id = 1; id <= xy.Length / 2; id++)
+                path[id] = new AINode(new Vector2(xy[2 * id - 2], xy[2 * id - 1])) { ID = id, PreviousID = id - 1, NextNodeIDs = { id % (xy.Length / 2) + 1 } };
+            return path;
+        }
+
+        [Fact]
+        public void AICarStandingOnItsNodeDrivesOnToTheNext()
+        {
+            AICar car = new AICar { Position = new Vector2(100, 100), PathPosition = 1, PathStartPosition = 1 };
+            car.MoveObjectByPath(new[] { Path(100, 100, 100, 0) }, new GameTimerEventArgs(), 1);
+            Assert.Equal(2, car.PathPosition);
+            Assert.Equal(100, car.Position.X);
+            Assert.InRange(car.Position.Y, 99.9f, 100);
+        }
+
+        [Fact]
+        public void PedestrianWalksStraightToItsNodeAndStartsOnAPathWithoutItsStart()
+        {
+            // Heading a hair left of straight up: it walks the 0.3 px of a frame toward node 1.
+            Pedestrian walker = new Pedestrian { Position = new Vector2(101, 100), PathPosition = 1, PathStartPosition = 1 };
+            walker.MoveObjectByPath(new[] { Path(100, 0, 100, -100) }, new GameTimerEventArgs(), 1);
+            Assert.Equal(1, walker.PathPosition);
+            Assert.Equal(99.7f, walker.Position.Y, 3);
+
+            // Neither its position (0) nor its start (0) is a node of the path: it takes the path's first.
+            Pedestrian lost = new Pedestrian { Position = new Vector2(50, 50) };
+            lost.MoveObjectByPath(new[] { Path(50, 0, 0, 0) }, new GameTimerEventArgs(), 1);
+            Assert.Equal(1, lost.PathPosition);
+            Assert.Equal(50, lost.Position.X);
+            Assert.Equal(49.7f, lost.Position.Y, 3);
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Reflection;
+using Microsoft.Devices.Sensors;
 using Microsoft.Phone.Controls;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
@@ -33,12 +34,13 @@ namespace LantaTix.Tests
         }
 
         /// <summary>
-        /// A fresh start: the previous app's timers are stopped, the stored settings are the given
+        /// A fresh start: the previous app's timers and sensors are stopped, the stored settings are the given
         /// ones (key, value pairs), then App starts on its main page.
         /// </summary>
         public static App Start(params object[] settings)
         {
             GameTimer.Started.Clear();
+            Accelerometer.Started.Clear();
             Shown.Clear();
             Device.Tilt = new Vector3(0, 0, -1);
             IsolatedStorageSettings store = IsolatedStorageSettings.ApplicationSettings;

@@ -5,6 +5,7 @@ using System.Linq.Expressions;
 using BridaNia;
 using BridaNia.Sprites;
 using LantaTix.Data;
+using Microsoft.Devices.Sensors;
 using Microsoft.Phone.Controls;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -184,9 +185,13 @@ namespace LantaTix.Tests
             left = map.RemainingTime;
             Press(screen, 240);
             Assert.Equal("/Settings.xaml", CurrentUri);
+            // Away from the race its accelerometer is stopped and its sprite batch released.
+            Assert.Empty(Accelerometer.Started);
+            Assert.True(Field<SpriteBatch>(page, "spriteBatch").IsDisposed);
             Wait(1);
             Phone.Back();
             Assert.Same(page, Page<GamePage>());
+            Assert.Single(Accelerometer.Started);
             Assert.Same(map, MapOf(screen));
             Wait(0.5);
             Assert.Equal(left, map.RemainingTime);
@@ -197,6 +202,7 @@ namespace LantaTix.Tests
             Phone.Back();
             Press(screen, 320);
             Assert.Equal("/MainPage.xaml", CurrentUri);
+            Assert.Empty(Accelerometer.Started);
         }
 
         // Orientation false: portrait, steered by the tilt's X axis negated; true: landscape, by Y.

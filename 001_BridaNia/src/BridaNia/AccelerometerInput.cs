@@ -36,6 +36,15 @@ namespace BridaNia
         }
 
         /// <summary>
+        /// Stop reading accelerometer value
+        /// </summary>
+        public void StopReading()
+        {
+            if (accel != null)
+                accel.Stop();
+        }
+
+        /// <summary>
         /// Accelerometer value changed event
         /// </summary>
         void accel_CurrentValueChanged(object sender, SensorReadingEventArgs<AccelerometerReading> e)

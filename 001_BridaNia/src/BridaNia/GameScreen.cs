@@ -219,6 +219,7 @@ namespace BridaNia
 
         public void HideScreen()
         {
+            accInput.StopReading();
             if (playSounds)
                 sndMotorInstance.Stop();
         }
@@ -849,7 +850,7 @@ namespace BridaNia
                 int fLength = 134;
 
                 //flags
-                int flagsCompleted = 10 - map.Flags.Count;
+                int flagsCompleted = map.TotalFlagsCount - map.Flags.Count;
                 spriteBatch.DrawString(fBigFlag, flagsCompleted.ToString(), new Vector2(fLength - (int)fBigFlag.MeasureString(flagsCompleted.ToString()).X, -122 + txTopPanel.Height - 72), colorText);
                 spriteBatch.DrawString(fSmallFlag, "/ " + map.TotalFlagsCount.ToString(), new Vector2(fLength + 5, -122 + txTopPanel.Height - 63), Color.White);
 
@@ -937,6 +938,7 @@ namespace BridaNia
             playSounds = LantaTix.Data.StoredData.GetVolumeState();
 
             Microsoft.Xna.Framework.GamerServices.Guide.IsScreenSaverEnabled = false;
+            accInput.StartReading();
 
             LoadStrings();
 

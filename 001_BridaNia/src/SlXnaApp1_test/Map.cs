@@ -564,8 +564,8 @@ namespace SlXnaApp1_test
                         // by 4 leaves the value as it was.
                         segment.StartPoint = new Vector2(((ReadBESingle(reader) / 4.0f)) * 4, 64 - ((ReadBESingle(reader) / 4.0f)) * 4);
                         segment.EndPoint = new Vector2(((ReadBESingle(reader) / 4.0f)) * 4, 64 - ((ReadBESingle(reader) / 4.0f)) * 4);
-                        // The normal goes through the same 64 - y conversion as the points.
-                        segment.NormalVector = new Vector2(((ReadBESingle(reader) / 4.0f)) * 4, 64 - ((ReadBESingle(reader) / 4.0f)) * 4);
+                        // The normal is a direction: its y only changes sign as the points flip.
+                        segment.NormalVector = new Vector2(((ReadBESingle(reader) / 4.0f)) * 4, -((ReadBESingle(reader) / 4.0f)) * 4);
                         ct.Segments.Add(segment);
                     }
                     // A tileID outside the slot count throws; tiles with no record stay null.

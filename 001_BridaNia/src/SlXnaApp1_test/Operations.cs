@@ -54,19 +54,20 @@ namespace SlXnaApp1_test
             if (blendAlpha == null)
             {
                 blendAlpha = new BlendState();
-                // The second pass writes only the alpha channel, so the colours from the first
-                // pass stay.
+                // The second pass writes only the alpha channel, the source's in place of the
+                // destination's, so the colours from the first pass stay.
                 blendAlpha.ColorWriteChannels = ColorWriteChannels.Alpha;
-                blendAlpha.AlphaDestinationBlend = Blend.One;
+                blendAlpha.AlphaDestinationBlend = Blend.Zero;
                 blendAlpha.ColorDestinationBlend = Blend.One;
 
-                blendAlpha.AlphaSourceBlend = Blend.Zero;
+                blendAlpha.AlphaSourceBlend = Blend.One;
                 blendAlpha.ColorSourceBlend = Blend.Zero;
             }
 
             spriteBatch.Begin(SpriteSortMode.Immediate, blendAlpha);
             spriteBatch.Draw(texture, new Rectangle(0, 0, sourceRectangle.Width, sourceRectangle.Height), sourceRectangle, Color.White);
             spriteBatch.End();
+            spriteBatch.Dispose();
 
             device.SetRenderTarget(null);
 

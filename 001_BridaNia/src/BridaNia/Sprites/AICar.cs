@@ -54,8 +54,8 @@ namespace BridaNia.Sprites
             Vector2 firstPosition = path[PathPosition].Position;
             float distance = Vector2.Distance(Position, firstPosition);
 
-            // The node counts as reached once it is closer than one frame's travel.
-            if (distance < Speed)
+            // The node counts as reached once it is closer than NEXT_NODE_DISTANCE.
+            if (distance < NEXT_NODE_DISTANCE)
             {
                 PathPosition = FindNextNode(path, PathPosition);
                 firstPosition = path[PathPosition].Position;
@@ -80,17 +80,13 @@ namespace BridaNia.Sprites
                 FindNewRotation(firstPosition, nextPosition);
             }
 
-            // Normalize on a zero vector gives NaN, which can happen when the car is exactly on
-            // the node.
             Vector2 direction = Position - firstPosition;
             direction.Normalize();
             
             float Acceleration = 0.038f;
             float maxSpeed = MAX_SPEED * SpeedCoef;
 
-            // Limit is MAX_SPEED·SpeedCoef², so the cap rises or falls with the square of
-            // SpeedCoef.
-            if (Speed <= maxSpeed*SpeedCoef)
+            if (Speed <= maxSpeed)
                 Speed += Acceleration * (Throttle / MAX_THROTTLE) * fpsCoef;
             Speed = Math.Max(Speed, MAX_REVERSE_SPEED);
 
@@ -198,14 +194,13 @@ namespace BridaNia.Sprites
         //zkontroluje zda se v path nachazi PathPosition a pokud ne, nastavi startovni pozici
         private bool CheckPathPosition(Dictionary<int, AINode> path, ref int PathPosition)
         {
-            // If PathStartPosition is also missing but the path isn't empty, it is still used, and
-            // later lookups with it will throw.
+            // If PathStartPosition is also missing but the path isn't empty, its first node is used.
             if (!path.ContainsKey(PathPosition))
             {
                 if (!path.ContainsKey(PathStartPosition))
                 {
                     if (path.Count > 0)
-                        PathPosition = PathStartPosition;
+                        PathPosition = path.Keys.First();
                     else
                         return false;
                 }

@@ -132,6 +132,8 @@ namespace BridaNia.Sprites
                 isOrthogonal = true;
             else if (Math.Abs(Rotation - MathHelper.Pi - MathHelper.PiOver2) < allowedRotMin)
                 isOrthogonal = true;
+            else if (Math.Abs(Rotation - MathHelper.TwoPi) < allowedRotMin)
+                isOrthogonal = true;
             else
                 isOrthogonal = false;
 
@@ -146,11 +148,11 @@ namespace BridaNia.Sprites
         /// <returns>True if pathPosition exists in path</returns>
         private bool CheckPathPosition(Dictionary<int, AINode> path, ref int PathPosition)
         {
-            // Keeps the position if it exists, otherwise falls back to PathStartPosition; returns
-            // false only when neither exists and the path is empty.
+            // Keeps the position if it exists, otherwise falls back to PathStartPosition, or to the
+            // path's first node when that is missing too; returns false only when the path is empty.
             if (!path.ContainsKey(PathPosition))
                 if (!path.ContainsKey(PathStartPosition))
-                    if (path.Count > 0) PathPosition = PathStartPosition;
+                    if (path.Count > 0) PathPosition = path.Keys.First();
                     else return false;
                 else
                     PathPosition = PathStartPosition;

@@ -61,7 +61,7 @@ namespace LantaTix.MenuClasses.SelectMission
                     ImageMapPreviewUri = global::Data.Constants.GetImageMapPreviewUri(p + 1),
                     MapDescription = (from z in xDoc.Descendants("string")
                                       where z.Attribute("name").Value == "msg_mission_" + missionNumber + "_description"
-                                      select z.Value).FirstOrDefault().Replace("\\n", Environment.NewLine),
+                                      select z.Value.Replace("\\n", Environment.NewLine)).FirstOrDefault(),
                     ImageMapTypeUri = global::Data.Constants.GetImageMapTypeUri(p + 1),
                     MapTypeDescription = (from z in xDoc.Descendants("string")
                                           where z.Attribute("name").Value == "msg_mission_" + missionNumber + "_hint"
