@@ -34,8 +34,8 @@ namespace LantaTix.Tests
         }
 
         /// <summary>
-        /// A fresh start: the previous app's timers and sensors are stopped, the stored settings are the given
-        /// ones (key, value pairs), then App starts on its main page.
+        /// A fresh start: the previous app's timers and sensors are stopped, the stored settings are
+        /// the given ones (key, value pairs), then App starts on its main page.
         /// </summary>
         public static App Start(params object[] settings)
         {
